@@ -8,8 +8,8 @@ namespace GameStorage
     {
         public const ulong LotteryID = 800001;
         /// <summary>
-        /// Count from the last load or increase; a drop lowers nothing here, so tickets gained
-        /// after a spend only trigger once the old high is passed.
+        /// Count from the last load or update; a drop lowers it too, so a ticket gained after a
+        /// spend is announced.
         /// </summary>
         int LastHalfLotteryNum = 0;
         GameStoragePlugin _plugin;
@@ -43,11 +43,12 @@ namespace GameStorage
         {
             if (_plugin == null) return;
             int num =  _plugin.ViewData.GetStoreItemCountByItemType(LotteryID);
-            // Only a rise is announced; e.g. going from 2 to 3 broadcasts 3, going from 3 to 1
-            // does nothing.
-            if (LastHalfLotteryNum < num) //获取
+            // Only a rise is announced; e.g. going from 1 to 2 broadcasts 2, going from 3 to 1
+            // only lowers the count.
+            int lastNum = LastHalfLotteryNum;
+            LastHalfLotteryNum = num;
+            if (lastNum < num) //获取
             {
-                LastHalfLotteryNum = num;
                 MessageHelper.BroadcastMsg("GameTasks.YearLotteryProcess.Msg_GetNewLottery", num);
             }
         }

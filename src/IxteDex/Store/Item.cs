@@ -395,7 +395,7 @@ namespace IxteDex.Store
         /// A null result gives code, id, typeid and num of 0 and a null msgParam, with the item,
         /// kind and target ids still filled in.
         /// </summary>
-        public static ItemUseResultInfo GetItemUseResultInfo(ulong itemId, ulong itemType, ulong targetId, ItemUseResult result)
+        public static ItemUseResultInfo GetItemUseResultInfo(ulong itemId, ulong itemType, ulong targetId, ItemUseResult result = null)
         {
             return new ItemUseResultInfo()
             {

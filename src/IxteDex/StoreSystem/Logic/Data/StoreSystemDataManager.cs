@@ -75,9 +75,16 @@ namespace IxteDex.StoreSystem.Logic.Data
         }
 
 
+        /// <summary>
+        /// Also unhooks the container events and stops the timer, so that a data manager made by a
+        /// later Init does not share them with this one.
+        /// </summary>
         public void ClearData()
         {
             itemContainer.ClearStoreItems();
+            itemContainer.StoreItemLoaded -= ItemContainer_StoreItemLoaded;
+            itemContainer.StoreItemUpdated -= ItemContainer_StoreItemUpdated;
+            mStoreItemTimer.Stop();
         }
 
         public void InitConfig()
