@@ -63,7 +63,10 @@ namespace GameServer
             ulong Id(string key) => JsonHelper.ReadBaseType<ulong>(json, key);
             int Num(string key) => JsonHelper.ReadBaseType<int>(json, key);
             var change = new BaseItemResponse();
-            var stack = Bag(roleId).FirstOrDefault(x => x.id == Id("item_id"));
+            Stack Find(string key) => Bag(roleId).FirstOrDefault(x => x.id == Id(key));
+            var stack = Find("item_id");
+            var from = Find("from_item_id");
+            var to = Find("to_item_id");
             MsgBase answer = change;
             string error = null;
             switch (route.Substring(route.LastIndexOf('/') + 1))
@@ -99,8 +102,6 @@ namespace GameServer
                     Retag(stack, Num("tag"), change);
                     break;
                 case "exchange_item":
-                    var from = Bag(roleId).FirstOrDefault(x => x.id == Id("from_item_id"));
-                    var to = Bag(roleId).FirstOrDefault(x => x.id == Id("to_item_id"));
                     error = from == null || to == null ? NoSuchItem : null;
                     if (error == null)
                     {
@@ -117,8 +118,6 @@ namespace GameServer
                     }
                     break;
                 case "merge_item":
-                    from = Bag(roleId).FirstOrDefault(x => x.id == Id("from_item_id"));
-                    to = Bag(roleId).FirstOrDefault(x => x.id == Id("to_item_id"));
                     error = from == null || to == null ? NoSuchItem : from.item_type != to.item_type ? OtherItemType : null;
                     if (error == null)
                     {
