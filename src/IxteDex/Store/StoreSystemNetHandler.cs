@@ -22,6 +22,8 @@ namespace IxteDex.Store
 		}
 		public void AddListener(INDGameClient client, ulong roleId, string appId)
 		{
+			// Drops the subscription of an earlier call first, while its client and route are still held.
+			RemoveListener();
 			mClient = client;
 			mRoleId = roleId;
 			mAppId = appId;
