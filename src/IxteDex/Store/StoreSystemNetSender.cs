@@ -45,7 +45,7 @@ namespace IxteDex.Store
         /// </summary>
         public void GetMyItem(Action< RequestResultInfo<List<IStoreItem>>> callback = null)
         {
-            GetMyItemsRequest GetMyItemsRequest = new GetMyItemsRequest
+            GetMyItemsRequest request = new GetMyItemsRequest
             {
                 method = HTTPMethods.Get,
                 role_id = mRoleId,
@@ -54,7 +54,7 @@ namespace IxteDex.Store
             };
             // The reply is handled in the callback, so the local container keeps its old contents
             // until the server answers.
-            gameClient.SendRequest<GetMyItemsResponse>(GetMyItemsRequest, (Msg) =>
+            gameClient.SendRequest<GetMyItemsResponse>(request, (Msg) =>
              {
 
                  if (Msg.HttpCode == 200)

@@ -89,11 +89,11 @@ namespace IxteDex.StoreSystem.Logic.Data
 
         public void InitConfig()
         {
-            var stroetemList = new ObservableCollection<BS.StoreSystem.IStoreItem>();
+            var storeItemList = new ObservableCollection<BS.StoreSystem.IStoreItem>();
             // Mirrors mStoreItems into a list typed for the container, casting each entry to
             // Store.StoreItem. An entry of another type becomes null in the mirror.
-            mStoreItems.SyncCollection(stroetemList, x => x as Store.StoreItem);
-            itemContainer.SetStoreItemListSource(stroetemList);
+            mStoreItems.SyncCollection(storeItemList, x => x as Store.StoreItem);
+            itemContainer.SetStoreItemListSource(storeItemList);
             // The handlers are added on every call, so calling InitConfig again makes each event
             // run its handler more than once.
             itemContainer.StoreItemLoaded += ItemContainer_StoreItemLoaded;
@@ -160,20 +160,20 @@ namespace IxteDex.StoreSystem.Logic.Data
 
                     // An existing subtotal that is not a Store.ItemSubtotalInfo casts to null, and
                     // a second entry for the same kind is then added.
-                    var matedItemInfo = itemSubtotalInfos.FirstOrDefault(x => x.TypeId == (long)itemType) as Store.ItemSubtotalInfo;
-                    if(matedItemInfo != null)
+                    var matchedItemInfo = itemSubtotalInfos.FirstOrDefault(x => x.TypeId == (long)itemType) as Store.ItemSubtotalInfo;
+                    if(matchedItemInfo != null)
                     {
-                        matedItemInfo.Num = sum;
+                        matchedItemInfo.Num = sum;
                     }
                     else
                     {
                         // A kind with no subtotal yet gets a new entry, even when its total is 0.
-                        matedItemInfo = new Store.ItemSubtotalInfo()
+                        matchedItemInfo = new Store.ItemSubtotalInfo()
                         {
                             TypeId = (long)itemType,
                             Num = sum
                         };
-                        itemSubtotalInfos.Add(matedItemInfo);
+                        itemSubtotalInfos.Add(matchedItemInfo);
                     }
                 }
             }
