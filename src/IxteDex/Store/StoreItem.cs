@@ -164,7 +164,7 @@ namespace IxteDex.Store
             Owner = info.owner;
             // The server's "tag" field is the slot position inside the container.
             StoreIndex = info.tag;
-            StoreType = "IXTEDEX_STORETYPE";
+            StoreType = StoreSystemService.IXTEDEX_STORETYPE;
             ItemTypeId = info.item_type;
             OwnerType = info.ownerType;
             CreateTime = ConvertDate(info.createdTime, DateTime.MaxValue);
@@ -180,7 +180,7 @@ namespace IxteDex.Store
             Owner = info.owner;
             // A push without a tag gets slot -1, which CopyFrom treats as "keep the current slot".
             StoreIndex = info.tag ?? -1;
-            StoreType = "IXTEDEX_STORETYPE";
+            StoreType = StoreSystemService.IXTEDEX_STORETYPE;
             // Cast from the push message's item type; a negative value would wrap to a very large
             // ulong.
             ItemTypeId = (ulong)info.itemType;

@@ -50,8 +50,8 @@ namespace IxteDex.StoreSystem.Logic.Data
             mStoreItemTimer = new Store.StoreItemTimer(service);
             // The container must be fetched before InitConfig runs, because InitConfig binds to it
             // and subscribes to its events.
-            itemContainer = StoreSystemManager.Instance.GetContainer("IXTEDEX_STORETYPE");
-            StoreSystemManager.Instance.SetDefaultContainer("IXTEDEX_STORETYPE");
+            itemContainer = StoreSystemManager.Instance.GetContainer(Store.StoreSystemService.IXTEDEX_STORETYPE);
+            StoreSystemManager.Instance.SetDefaultContainer(Store.StoreSystemService.IXTEDEX_STORETYPE);
 
 
 
