@@ -403,8 +403,8 @@ namespace IxteDex.Store
                 itemType = itemType,
                 targetId = targetId,
                 code = result != null ? result.code : 0,
-                id = (ulong)(result != null ? result.id: 0),
-                typeid =(ulong)(result != null ? result.typeid: 0),
+                id = result != null ? result.id: 0,
+                typeid = result != null ? result.typeid: 0,
                 num = result != null ? result.num: 0,
                 msgParam = result != null ? result.msgParam: null
             };

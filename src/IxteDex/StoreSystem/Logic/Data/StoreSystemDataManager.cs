@@ -211,7 +211,7 @@ namespace IxteDex.StoreSystem.Logic.Data
         /// </summary>
         public IItemCategory GetItemCatoryByCatoryId(ulong typeId)
         {
-            return mCategoryStore.FirstOrDefault(x => (ulong)x.Id == typeId);
+            return mCategoryStore.FirstOrDefault(x => x.Id == typeId);
         }
 
         public void UpdateStoreItems(IEnumerable<Store.ItemInfo> insertData, IEnumerable<Store.ItemInfo> updateData, IEnumerable<Store.ItemInfo> deleteData)
